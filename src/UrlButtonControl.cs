@@ -1,0 +1,13 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UrlButtonControl : MonoBehaviour {
+
+	public string url;
+	
+	public virtual void OnPressed() {
+		Vibration.Vibrate(25);
+		// An empty url is passed through as is.
+		Application.OpenURL(url);
+	}
+}
