@@ -5,6 +5,8 @@ using Utils;
 public class Startup : MonoBehaviour {
     void Awake () {
         SoundManager.Instance.Load();
+        // Loaded before any LocalizedText wakes.
+        LocalizationManager.Instance.LoadLocalizedText("localizedText_en.json");
         // Keeps the screen awake during rounds without touches.
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
 	}

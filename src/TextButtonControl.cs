@@ -22,7 +22,7 @@ public class TextButtonControl : MonoBehaviour {
 		transform.rotation = Quaternion.Euler(rotation);
 		// The label gets the opposite rotation so the text stays level while the button looks
 		// tilted.
-		_text.gameObject.transform.rotation = Quaternion.Euler(-1 * rotation);
+		_text.gameObject.transform.localRotation = Quaternion.Euler(-1 * rotation);
 	}
 
 	public virtual void OnPressed() {

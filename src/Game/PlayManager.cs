@@ -91,10 +91,9 @@ namespace Game {
 				Vibration.Vibrate (200);
 			}
 
-			// This runs after the Ready branch above, so on Ready the track ends as None, not
-			// Menu.
+			// Ready keeps the menu track chosen above.
 			if (to == Step.Steady) MusicManager.Instance.ChangeTrack (MusicManager.Track.Heart);
-			else MusicManager.Instance.ChangeTrack (MusicManager.Track.None);
+			else if (to != Step.Ready) MusicManager.Instance.ChangeTrack (MusicManager.Track.None);
 		}
 
 		/// <summary>

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Utils {
+	public class Background: Singleton<Background> {
+		public void SetColor (Color color) {
+			GetComponent<Image> ().color = color;
+		}
+	}
+}
