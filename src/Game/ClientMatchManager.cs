@@ -50,14 +50,17 @@ namespace Game
                 case "change_state":
                     {
                         var next = (PlayManager.Step)System.Enum.Parse(typeof(PlayManager.Step), message.body);
+                        // Reaching Steady marks a new round, so per-round state resets before the
+                        // step moves on.
+                        if (next == PlayManager.Step.Steady)
+                        {
+                            Singleton<PlayManager>.Instance.Reset();
+                        }
                         Singleton<PlayManager>.Instance.Transition(next, true);
 
                         // Start of round
                         if (next == PlayManager.Step.Steady)
                         {
-                            // Reaching Steady marks a new round, so per-round state resets here.
-                            Singleton<PlayManager>.Instance.Reset();
-
                             // Without an active direction sensor the player is treated as pointing
                             // down, which counts as ready.
                             if (!Singleton<DeviceDirection>.Instance.active)

@@ -20,8 +20,8 @@ namespace Game {
 		// Internal members
 		private Step  _step;
 		/// <summary>
-		/// Maps each step to the steps Transition may move to. Finish has no entry, so Transition
-		/// from Finish throws a key lookup error even with force; only Reset leaves it.
+		/// Maps each step to the steps Transition may move to; Finish leads to the next match's
+		/// Ready.
 		/// </summary>
 		private readonly Dictionary <Step, List <Step>> _stepTransitions;
 
@@ -45,6 +45,7 @@ namespace Game {
 			_stepTransitions.Add (Step.Steady,  new List<Step> (new Step[]{ Step.Ready, Step.Fire }));
 			_stepTransitions.Add (Step.Fire,    new List<Step> (new Step[]{ Step.Outcome }));
 			_stepTransitions.Add (Step.Outcome, new List<Step> (new Step[]{ Step.Ready, Step.Finish }));
+			_stepTransitions.Add (Step.Finish,  new List<Step> (new Step[]{ Step.Ready }));
 		}
 
 		// Properties
