@@ -3,9 +3,9 @@ using Xunit;
 public class MatchmakingTests
 {
     // The phone hosts; the rival finds it and asks to join.
-    public static (Phone, Rival) Hosting()
+    public static (Phone, Rival) Hosting(Phone phone = null)
     {
-        var phone = new Phone().ToMenu();
+        phone = phone ?? new Phone().ToMenu();
         phone.Do("press Play");
         phone.Wait(0.6f);
         phone.Do("press Create");
@@ -18,9 +18,10 @@ public class MatchmakingTests
         return (phone, rival);
     }
 
-    public static (Phone, Rival) Requested()
+    public static (Phone, Rival) Requested(Phone phone = null)
     {
-        var (phone, rival) = Hosting();
+        var (host, rival) = Hosting(phone);
+        phone = host;
         rival.Request();
         Assert.True(phone.Until(() => phone.screen.Contains("Requester: \"Rival\"")));
         return (phone, rival);

@@ -95,11 +95,12 @@ namespace GooglePlayGames
         }
     }
 
-    // Runs the queued callbacks from its Update, on the game's main thread.
+    // Runs the queued callbacks from its Update, on the game's main thread; a scene's callbacks
+    // end with it.
     internal class NearbyDispatcher : MonoBehaviour
     {
         internal static NearbyDispatcher instance;
-        internal static readonly ConcurrentQueue<Action> queue = new ConcurrentQueue<Action>();
+        internal readonly ConcurrentQueue<Action> queue = new ConcurrentQueue<Action>();
 
         private void Update()
         {
@@ -119,6 +120,7 @@ namespace GooglePlayGames
         }
 
         private readonly string _id = Guid.NewGuid().ToString("N").Substring(0, 8);
+        private readonly NearbyDispatcher _dispatcher = NearbyDispatcher.instance;
         private readonly string _folder;
         private readonly Dictionary<string, Link> _links = new Dictionary<string, Link>();
         private TcpListener _server;
@@ -133,7 +135,7 @@ namespace GooglePlayGames
         public string GetAppBundleId() => GetServiceId();
         public string GetServiceId() => Assembly.GetEntryAssembly()?.GetName().Name ?? "app";
 
-        private static void Post(Action action) => NearbyDispatcher.queue.Enqueue(action);
+        private void Post(Action action) => _dispatcher.queue.Enqueue(action);
 
         public void StartAdvertising(string name, List<string> appIdentifiers, TimeSpan? advertisingDuration,
             Action<AdvertisingResult> resultCallback, Action<ConnectionRequest> connectionRequestCallback)
