@@ -94,11 +94,9 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag => gameObject.tag;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public override string ToString() => gameObject.name;
     }
 
     public class Transform : Component
@@ -107,7 +105,7 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
         public Quaternion localRotation = Quaternion.identity;
 
-        public Transform parent { get => _parent; set => SetParent(value); }
+        public Transform parent => _parent;
         public int childCount => children.Count;
 
         public Quaternion rotation
