@@ -29,6 +29,10 @@ public class UsernameControl : MonoBehaviour {
 		Profile.onUsernameChanged += OnUsernameChanged;
 	}
 
+	void OnDestroy() {
+		Profile.onUsernameChanged -= OnUsernameChanged;
+	}
+
 	void OnUsernameChanged(string value) {
 		// Skips events raised by this control's own save in UpdateUsername.
 		if (_changing) return;

@@ -88,6 +88,15 @@ public class DuelTests
         Assert.True(phone.Until(() => rival.Got("change_state Steady")));
         phone.Do("tap");
         Assert.True(phone.Until(() => rival.Got("change_state Ready")));
+        // The rival's own tap in Steady, arriving after the host is back on Ready and up, holds
+        // up no round.
+        phone.Do("tilt 90");
+        phone.Wait(1.2f);
+        rival.events.Clear();
+        rival.Send("steady_cancelled");
+        Assert.True(phone.Until(() => phone.output.Contains("(steady_cancelled)")));
+        phone.Do("tilt 0");
+        Assert.True(phone.Until(() => rival.Got("change_state Steady")));
 
         var (joiner, host) = Joined();
         joiner.Do("tilt 0");

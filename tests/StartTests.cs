@@ -46,6 +46,11 @@ public class StartTests
         again.Wait(2.5f);
         Assert.Contains("Menu", again.screen);
         Assert.Contains("Username: \"Calamity\"", again.screen);
+        // The first start's name field went with its scene and hears no more changes.
+        again.Wait(0.5f);
+        again.Do("press Name");
+        again.Wait(0.5f);
+        Assert.Single(Profile.onUsernameChanged.GetInvocationList());
     }
 
     [Fact]

@@ -183,8 +183,8 @@ namespace Game
         protected override void OnDisconnected(Peer peer)
         {
             // A disconnect after all rounds goes to EndGameState unless already there. Any other
-            // disconnect uses the base handling.
-            if (_currentCount == _totalRounds && Singleton<StateManager>.Instance.CurrentState() != EndGameState.Instance)
+            // disconnect, one before the round count came included, uses the base handling.
+            if (_totalRounds > 0 && _currentCount == _totalRounds && Singleton<StateManager>.Instance.CurrentState() != EndGameState.Instance)
             {
                 Singleton<StateManager>.Instance.ChangeState(EndGameState.Instance);
             }

@@ -148,8 +148,10 @@ namespace Game {
 
 				// if we are in waiting step, should wait for both players to be steady for a minimal time 
 				if (PlayManager.Instance.step == PlayManager.Step.Ready) {
-					// wait for both steady
+					// wait for both steady; a cancel that arrives late, after the step has gone
+					// back to Ready, is cleared too
 					while (!BothSteady()) {
+						ResetFlags();
 						yield return null;
 					}
 

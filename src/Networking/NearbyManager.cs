@@ -116,6 +116,7 @@ namespace Networking {
 				// pending entry.
 				if (_manager._pendingRequests.Contains(peer)) {
 					Debug.Log ("Request cancelled (" + peer.id + ")");
+					_manager._pendingRequests.Remove (peer);
 					if (_manager.onRequestCancelled != null)
 						_manager.onRequestCancelled (peer);
 				} else {
@@ -275,7 +276,8 @@ namespace Networking {
 			// Consume pending requests
 			_pendingRequests = new List<Peer> ();
 
-			// Serius close
+			// Serius close, discovery included
+			StopDiscovering ();
 			Debug.Log ("Close NearbyManager connections");
 			_client.StopAllConnections ();
 

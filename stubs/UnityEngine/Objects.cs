@@ -33,6 +33,7 @@ namespace UnityEngine
                 go.SetActive(false);
                 go.transform.SetParent(null);
                 Scene.roots.Remove(go.transform);
+                foreach (var mb in go.GetComponentsInChildren<MonoBehaviour>(true)) if (mb.awoken) mb.Send("OnDestroy");
                 foreach (var t in go.transform.Tree()) { t.gameObject.destroyed = true; t.gameObject.components.ForEach(c => c.destroyed = true); }
             }
             else if (obj is Component c)
