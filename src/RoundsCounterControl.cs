@@ -29,7 +29,7 @@ public class RoundsCounterControl : MonoBehaviour
 
     public void Increment()
     {
-        RoundCounter.Instance.Incremet();
+        RoundCounter.Instance.Increment();
     }
 
     public void Decrement()

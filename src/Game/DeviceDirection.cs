@@ -16,7 +16,7 @@ namespace Game {
 			get {
 				// Forward of the device is taken as its down axis after rotating the gyro attitude
 				// by _offset.
-				return Attitute() * Vector3.down;
+				return Attitude() * Vector3.down;
 			}
 		}
 
@@ -103,7 +103,7 @@ namespace Game {
 			}
 		}
 
-		private Quaternion Attitute() {
+		private Quaternion Attitude() {
 			return _offset * Input.gyro.attitude;
 		}
 

@@ -35,7 +35,7 @@ namespace Game {
 
 			_playerDeviceDirection = DeviceDirection.Instance.state;
 			_opponentDeviceDirection = DeviceDirection.State.Other;
-			_state.StartCoroutine(NewGameCorountine());
+			_state.StartCoroutine(NewGameCoroutine());
 		}
 
 		protected override void OnMessage(Peer peer, Message message) {
@@ -123,7 +123,7 @@ namespace Game {
 			return _playerDeviceDirection == DeviceDirection.State.Down;
 		}
 
-		private System.Collections.IEnumerator NewGameCorountine() {
+		private System.Collections.IEnumerator NewGameCoroutine() {
 			// send game rounds
 			SendMessage("round_count", RoundCounter.Instance.rounds.ToString());
 

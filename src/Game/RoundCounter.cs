@@ -37,7 +37,7 @@ namespace Game {
 			_rounds = PlayerPrefs.GetInt (ROUNDS_KEY, DEFAULT_ROUNDS);
 		}
 
-		public void Incremet () {
+		public void Increment () {
 			rounds += STEP;
 		}
 

@@ -50,10 +50,10 @@ namespace Networking {
 		/// <summary>
 		/// One object serves both discovery and incoming messages for the manager.
 		/// </summary>
-		private class AnsycListener: IDiscoveryListener, IMessageListener {
+		private class AsyncListener: IDiscoveryListener, IMessageListener {
 			private NearbyManager _manager;
 
-			public AnsycListener (NearbyManager manager) {
+			public AsyncListener (NearbyManager manager) {
 				this._manager = manager;
 			}
 
@@ -145,7 +145,7 @@ namespace Networking {
 
 		public PeerCallback onConnectionRequest;
 
-		private AnsycListener _listener;
+		private AsyncListener _listener;
 		private bool _discovering = false;
 		private INearbyConnectionClient _client;
 		private List<Peer> _pendingRequests;
@@ -157,7 +157,7 @@ namespace Networking {
 				this._client = client;
 				Debug.Log ("Nearby connections initialized");
 
-				this._listener = new AnsycListener (this);
+				this._listener = new AsyncListener (this);
 				this._pendingRequests = new List<Peer> ();
 			});
 		}
