@@ -1,7 +1,6 @@
 using Game;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 public class ShotMissedControl : MonoBehaviour
 {
@@ -9,8 +8,8 @@ public class ShotMissedControl : MonoBehaviour
 
     void Awake()
     {
-        Singleton<PlayManager>.Instance.onShotMissed += OnShotMissed;
-        Singleton<PlayManager>.Instance.onReadyReset += OnReset;
+        PlayManager.Instance.onShotMissed += OnShotMissed;
+        PlayManager.Instance.onReadyReset += OnReset;
 
         _text = GetComponent<Text>();
     }
@@ -21,11 +20,11 @@ public class ShotMissedControl : MonoBehaviour
         // higher".
         if (angle > 0.0f)
         {
-            _text.text = Singleton<LocalizationManager>.Instance.GetLocalizedValue("play_aim_lower");
+            _text.text = LocalizationManager.Instance.GetLocalizedValue("play_aim_lower");
         }
         else
         {
-            _text.text = Singleton<LocalizationManager>.Instance.GetLocalizedValue("play_aim_higher");
+            _text.text = LocalizationManager.Instance.GetLocalizedValue("play_aim_higher");
         }
     }
 

@@ -1,7 +1,6 @@
 using Game;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 public class SpeedTimeControl : MonoBehaviour
 {
@@ -11,8 +10,8 @@ public class SpeedTimeControl : MonoBehaviour
 
     void Awake()
     {
-        Singleton<QuickTapManager>.Instance.onEnable  += OnQuickTapEnabled;
-        Singleton<QuickTapManager>.Instance.onResolve += OnQuickTap;
+        QuickTapManager.Instance.onEnable  += OnQuickTapEnabled;
+        QuickTapManager.Instance.onResolve += OnQuickTap;
 
         _text = GetComponent<Text>();
         // The text set in the editor becomes the template, so it must contain "_time_" or the time

@@ -1,6 +1,5 @@
 using Networking;
 using UnityEngine;
-using Utils;
 
 namespace Game
 {
@@ -22,7 +21,7 @@ namespace Game
         {
             base.Start();
             _currentCount = 0;
-            _playerDeviceDirection = Singleton<DeviceDirection>.Instance.state;
+            _playerDeviceDirection = DeviceDirection.Instance.state;
 
             // The host gets the starting direction before any round begins.
             SendMessage("device_direction", _playerDeviceDirection.ToString());
@@ -54,16 +53,16 @@ namespace Game
                         // step moves on.
                         if (next == PlayManager.Step.Steady)
                         {
-                            Singleton<PlayManager>.Instance.Reset();
+                            PlayManager.Instance.Reset();
                         }
-                        Singleton<PlayManager>.Instance.Transition(next, true);
+                        PlayManager.Instance.Transition(next, true);
 
                         // Start of round
                         if (next == PlayManager.Step.Steady)
                         {
                             // Without an active direction sensor the player is treated as pointing
                             // down, which counts as ready.
-                            if (!Singleton<DeviceDirection>.Instance.active)
+                            if (!DeviceDirection.Instance.active)
                             {
                                 _playerDeviceDirection = DeviceDirection.State.Down;
                             }
@@ -80,16 +79,16 @@ namespace Game
                 case "opponent_device_direction":
                     {
                         _opponentDeviceDirection = (DeviceDirection.State)System.Enum.Parse(typeof(DeviceDirection.State), message.body);
-                        if (Singleton<PlayManager>.Instance.onOpponentReady != null)
+                        if (PlayManager.Instance.onOpponentReady != null)
                         {
-                            Singleton<PlayManager>.Instance.onOpponentReady(_opponentDeviceDirection == DeviceDirection.State.Down);
+                            PlayManager.Instance.onOpponentReady(_opponentDeviceDirection == DeviceDirection.State.Down);
                         }
                         break;
                     }
 
                 case "outcome":
                     {
-                        var scoreManager = Singleton<ScoreManager>.Instance;
+                        var scoreManager = ScoreManager.Instance;
                         switch (message.body)
                         {
                             case "none": scoreManager.NoneScored(); break;
@@ -121,7 +120,7 @@ namespace Game
 
             // Without a sensor, a quick tap counts as aiming forward. This is sent before "fire"
             // so the host already has it when it judges the shot.
-            if (!Singleton<DeviceDirection>.Instance.active)
+            if (!DeviceDirection.Instance.active)
             {
                 _playerDeviceDirection = DeviceDirection.State.Forward;
                 SendMessage("device_direction", _playerDeviceDirection.ToString());
@@ -138,9 +137,9 @@ namespace Game
             else
             {
                 _state.ricochetAudio.Play();
-                if (Singleton<PlayManager>.Instance.onShotMissed != null)
+                if (PlayManager.Instance.onShotMissed != null)
                 {
-                    Singleton<PlayManager>.Instance.onShotMissed(Singleton<DeviceDirection>.Instance.AngleRespectForward());
+                    PlayManager.Instance.onShotMissed(DeviceDirection.Instance.AngleRespectForward());
                 }
             }
         }
@@ -159,7 +158,7 @@ namespace Game
 
                 case PlayManager.Step.Finish:
                     {
-                        Singleton<StateManager>.Instance.ChangeState(EndGameState.Instance);
+                        StateManager.Instance.ChangeState(EndGameState.Instance);
                         break;
                     }
             }
@@ -174,9 +173,9 @@ namespace Game
 
         private void CheckPlayerReady()
         {
-            if (Singleton<PlayManager>.Instance.onPlayerReady != null)
+            if (PlayManager.Instance.onPlayerReady != null)
             {
-                Singleton<PlayManager>.Instance.onPlayerReady(_playerDeviceDirection == DeviceDirection.State.Down);
+                PlayManager.Instance.onPlayerReady(_playerDeviceDirection == DeviceDirection.State.Down);
             }
         }
 
@@ -184,9 +183,9 @@ namespace Game
         {
             // A disconnect after all rounds goes to EndGameState unless already there. Any other
             // disconnect, one before the round count came included, uses the base handling.
-            if (_totalRounds > 0 && _currentCount == _totalRounds && Singleton<StateManager>.Instance.CurrentState() != EndGameState.Instance)
+            if (_totalRounds > 0 && _currentCount == _totalRounds && StateManager.Instance.CurrentState() != EndGameState.Instance)
             {
-                Singleton<StateManager>.Instance.ChangeState(EndGameState.Instance);
+                StateManager.Instance.ChangeState(EndGameState.Instance);
             }
             else
             {

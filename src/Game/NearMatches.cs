@@ -40,9 +40,7 @@ namespace Game {
 		}
 
 		public void RemoveMatch(Peer peer) {
-			Peer p = matches.Find(new System.Predicate<Peer>((Peer m) => {
-				return m.id == peer.id;
-			}));
+			Peer p = matches.Find(m => m.id == peer.id);
 
 			// If no id matches, p is null, Remove does nothing, and listeners still get null.
 			matches.Remove(p);
