@@ -39,6 +39,6 @@ public class RoundsCounterControl : MonoBehaviour
 
     public void Vibrate()
     {
-        Vibration.Vibrate(25);
+        Vibration.Vibrate(TextButtonControl.VIBRATION_TIME);
     }
 }

@@ -4,7 +4,7 @@ using Utils;
 public class ShareControl : MonoBehaviour {
 	
 	public void OnPress() {
-		Vibration.Vibrate(25);
+		Vibration.Vibrate(TextButtonControl.VIBRATION_TIME);
 		string title = LocalizationManager.Instance.GetLocalizedValue("share_action");
 		string subject = LocalizationManager.Instance.GetLocalizedValue("share_subject");
 		string text = LocalizationManager.Instance.GetLocalizedValue("share_text");

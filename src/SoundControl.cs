@@ -20,7 +20,7 @@ public class SoundControl : MonoBehaviour {
 		// Icons are read back from the manager after toggling, so they always match its muted
 		// flag.
 		UpdateIcons();
-		Vibration.Vibrate(25);
+		Vibration.Vibrate(TextButtonControl.VIBRATION_TIME);
 	}
 
 }

@@ -6,7 +6,7 @@ public class UrlButtonControl : MonoBehaviour {
 	public string url;
 	
 	public virtual void OnPressed() {
-		Vibration.Vibrate(25);
+		Vibration.Vibrate(TextButtonControl.VIBRATION_TIME);
 		// An empty url is passed through as is.
 		Application.OpenURL(url);
 	}
