@@ -276,7 +276,7 @@ namespace Networking {
 			// Consume pending requests
 			_pendingRequests = new List<Peer> ();
 
-			// Serius close, discovery included
+			// Serious close, discovery included
 			StopDiscovering ();
 			Debug.Log ("Close NearbyManager connections");
 			_client.StopAllConnections ();
